@@ -1,0 +1,119 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Linq;
+
+public class UIFunction : MonoBehaviour
+{
+    private Main main;
+    private float speed;
+
+    void Start(){
+        main = GameObject.Find("Main Camera").GetComponent<Main>();
+    }
+
+    public void chooseCharaModel(int i) {
+        var keys = main.charaAssetsNames.Keys.ToList();
+        // Dropdown index i maps to the i-th key in insertion order, with no "none" entry; this
+        // depends on Dictionary enumeration order, which holds here only because entries are never
+        // removed.
+        var key = keys[i];
+        main.loadChara(key);
+    }
+
+    public void chooseWeaponLModel(int i) {
+        if (i == 0) {
+            main.removeWeapon();
+        }else{
+            var keys = main.weaponAssetsNames.Keys.ToList();
+            // Index 0 is the "none" entry, so the keys are shifted down by one.
+            var key = keys[i-1];
+            main.loadWeaponL(key);
+        }
+    }
+
+    public void chooseWeaponRModel(int i) {
+        if (i == 0) {
+            main.removeWeapon();
+        }else{
+            var keys = main.weaponAssetsNames.Keys.ToList();
+            var key = keys[i-1];
+            main.loadWeaponR(key);
+        }
+    }
+
+    public void chooseAttachmentModel(int i) {
+        if (i == 0) {
+            main.removeAttachment();
+        }else{
+            var keys = main.attachmentAssetsNames.Keys.ToList();
+            var key = keys[i-1];
+            main.loadAttachment(key);
+        }
+    }
+
+    public void chooseAnimator(int i) {
+        main.loadAnimator(i);
+    }
+
+    public void chooseFace(int i) {
+        main.setFace(i);
+    }
+
+    public void actionRoom(int i)
+    {
+        main.setRoom(i);
+    }
+
+    public void actionState(int i) {
+        main.setState(i);
+    }
+
+    public void actionTurn(float i)
+    {
+        // The slider value is negated before it is passed on as the Turn parameter.
+        main.setTurn(-i);
+    }
+
+    public void actionDamageScale(float i)
+    {
+        main.setDamageScale(i);
+    }
+
+    public void actionDamage()
+    {
+        main.setDamage();
+    }
+
+    public void actionHolding(bool i)
+    {
+        main.setHolding(i);
+    }
+
+    public void actionAttack(int i) {
+        main.setAttack(i);
+    }
+
+    public void actionSpeed(float i) {
+        main.setSpeed(i);
+    }
+
+    public void actionSpeedInput(string i) {
+        float item = 1;
+        // When parsing fails, TryParse sets item to 0, not 1, so text that is not a number stops
+        // playback.
+        float.TryParse(i, out item);
+        main.setSpeed(item);
+    }
+
+    public void actionStop() {
+        // This toggles between paused and running. A speed below 0.01 counts as paused, and
+        // resuming restores the speed remembered at the last pause. If nothing has been paused
+        // yet, that remembered speed is 0.
+        if (main.speed >= 0.01f) {
+            speed = main.speed;
+            main.setSpeed(0);
+        }else{
+            main.setSpeed(speed);
+        }
+    }
+}
