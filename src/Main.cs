@@ -19,6 +19,11 @@ public class OpenDialogDir
     public int iImage = 0;
 }
 
+[StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
+public class OpenDialogFile
+{
+}
+
 public class DllOpenFileDialog
 {
     [DllImport("Comdlg32.dll", SetLastError = true, ThrowOnUnmappableChar = true, CharSet = CharSet.Auto)]

@@ -98,10 +98,8 @@ public class UIFunction : MonoBehaviour
     }
 
     public void actionSpeedInput(string i) {
-        float item = 1;
-        // When parsing fails, TryParse sets item to 0, not 1, so text that is not a number stops
-        // playback.
-        float.TryParse(i, out item);
+        float item;
+        if (!float.TryParse(i, out item)) item = 1;
         main.setSpeed(item);
     }
 
