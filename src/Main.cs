@@ -406,9 +406,9 @@ public class Main : MonoBehaviour
 
         // change culling mode to shown even not on screen
         Animator animator = model.GetComponent<Animator>();
-        if((bool)animator) {
+        if(animator) {
             animator.cullingMode = AnimatorCullingMode.AlwaysAnimate;
-        };
+        }
         
         foreach (AssetBundle bundle in bundles) {
             bundle.Unload(false);
