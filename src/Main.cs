@@ -507,33 +507,33 @@ public class Main : MonoBehaviour
         }
     }
 
-    void setFloat(string triggerName, float value){
+    void setFloat(string parameterName, float value){
         if (chara.GetComponent<Animator>() != null) {
-            chara.GetComponent<Animator>().SetFloat(Animator.StringToHash(triggerName), value);
+            chara.GetComponent<Animator>().SetFloat(Animator.StringToHash(parameterName), value);
         }
         if (weapon && weapon.GetComponent<Animator>() != null) {
-            weapon.GetComponent<Animator>().SetFloat(Animator.StringToHash(triggerName), value);
+            weapon.GetComponent<Animator>().SetFloat(Animator.StringToHash(parameterName), value);
         }
         if (weaponL && weaponL.GetComponent<Animator>() != null) {
-            weaponL.GetComponent<Animator>().SetFloat(Animator.StringToHash(triggerName), value);
+            weaponL.GetComponent<Animator>().SetFloat(Animator.StringToHash(parameterName), value);
         }
         if (weaponR && weaponR.GetComponent<Animator>() != null) {
-            weaponR.GetComponent<Animator>().SetFloat(Animator.StringToHash(triggerName), value);
+            weaponR.GetComponent<Animator>().SetFloat(Animator.StringToHash(parameterName), value);
         }
     }
 
-    void setBool(string triggerName, bool value){
+    void setBool(string parameterName, bool value){
         if (chara.GetComponent<Animator>() != null) {
-            chara.GetComponent<Animator>().SetBool(Animator.StringToHash(triggerName), value);
+            chara.GetComponent<Animator>().SetBool(Animator.StringToHash(parameterName), value);
         }
         if (weapon && weapon.GetComponent<Animator>() != null) {
-            weapon.GetComponent<Animator>().SetBool(Animator.StringToHash(triggerName), value);
+            weapon.GetComponent<Animator>().SetBool(Animator.StringToHash(parameterName), value);
         }
         if (weaponL && weaponL.GetComponent<Animator>() != null) {
-            weaponL.GetComponent<Animator>().SetBool(Animator.StringToHash(triggerName), value);
+            weaponL.GetComponent<Animator>().SetBool(Animator.StringToHash(parameterName), value);
         }
         if (weaponR && weaponR.GetComponent<Animator>() != null) {
-            weaponR.GetComponent<Animator>().SetBool(Animator.StringToHash(triggerName), value);
+            weaponR.GetComponent<Animator>().SetBool(Animator.StringToHash(parameterName), value);
         }
     }
 
