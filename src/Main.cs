@@ -446,14 +446,14 @@ public class Main : MonoBehaviour
         setTrigger(animstateNames[i]);
     }
 
-    public void setTurn(float i) {
+    public void setTurn(float value) {
         setState(1);
-        setFloat("Turn", i);
+        setFloat("Turn", value);
     }
 
-    public void setDamageScale(float i) {
+    public void setDamageScale(float value) {
         setState(1);
-        setFloat("Damage_Scale", i);
+        setFloat("Damage_Scale", value);
     }
     
     public void setDamage() {
@@ -461,9 +461,9 @@ public class Main : MonoBehaviour
         setTrigger("Damage");
     }
     
-    public void setHolding(bool i) {
+    public void setHolding(bool value) {
         setState(1);
-        setBool("Holding", i);
+        setBool("Holding", value);
     }
 
     public void setAttack(int i) {

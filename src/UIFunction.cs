@@ -68,15 +68,15 @@ public class UIFunction : MonoBehaviour
         main.setState(i);
     }
 
-    public void actionTurn(float i)
+    public void actionTurn(float value)
     {
         // The slider value is negated before it is passed on as the Turn parameter.
-        main.setTurn(-i);
+        main.setTurn(-value);
     }
 
-    public void actionDamageScale(float i)
+    public void actionDamageScale(float value)
     {
-        main.setDamageScale(i);
+        main.setDamageScale(value);
     }
 
     public void actionDamage()
@@ -84,23 +84,23 @@ public class UIFunction : MonoBehaviour
         main.setDamage();
     }
 
-    public void actionHolding(bool i)
+    public void actionHolding(bool value)
     {
-        main.setHolding(i);
+        main.setHolding(value);
     }
 
     public void actionAttack(int i) {
         main.setAttack(i);
     }
 
-    public void actionSpeed(float i) {
-        main.setSpeed(i);
+    public void actionSpeed(float value) {
+        main.setSpeed(value);
     }
 
-    public void actionSpeedInput(string i) {
-        float item;
-        if (!float.TryParse(i, out item)) item = 1;
-        main.setSpeed(item);
+    public void actionSpeedInput(string text) {
+        float value;
+        if (!float.TryParse(text, out value)) value = 1;
+        main.setSpeed(value);
     }
 
     public void actionStop() {
